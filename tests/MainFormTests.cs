@@ -135,7 +135,7 @@ namespace ValroLix.QPDatabaseSqlRunner.Tests
 			Assert.Equal("1.0:alpha,beta", Tree());
 
 			from.SelectedIndex = 1;
-			Assert.Equal(1, to.Items.Count);
+			Assert.Single(to.Items);
 			to.SelectedIndex = 0;
 			Assert.Equal("2.0:gamma", Tree());
 		}

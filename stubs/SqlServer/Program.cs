@@ -87,9 +87,6 @@ class Session(NetworkStream net, string folder)
 				Send(answer.ToArray());
 			}
 		}
-		catch (EndOfStreamException)
-		{
-		}
 		catch (IOException)
 		{
 		}
@@ -235,13 +232,19 @@ class Session(NetworkStream net, string folder)
 		return c;
 	}
 
-	static void Exec(SqliteConnection c, string sql, params (string, object)[] values)
+	static SqliteCommand Command(SqliteConnection c, string sql, IEnumerable<(string, object)> values)
 	{
-		using var cmd = new SqliteCommand(sql, c);
+		var cmd = new SqliteCommand(sql, c);
 		foreach (var (name, value) in values)
 		{
 			cmd.Parameters.AddWithValue(name, value ?? DBNull.Value);
 		}
+		return cmd;
+	}
+
+	static void Exec(SqliteConnection c, string sql, params (string, object)[] values)
+	{
+		using var cmd = Command(c, sql, values);
 		cmd.ExecuteNonQuery();
 	}
 
@@ -311,11 +314,7 @@ class Session(NetworkStream net, string folder)
 
 		// SQLite's own count repeats the last DML count after DDL, so rows are counted by total_changes
 		long before = SQLitePCL.raw.sqlite3_total_changes(c.Handle);
-		using var cmd = new SqliteCommand(sql, c);
-		foreach (var (name, value) in values)
-		{
-			cmd.Parameters.AddWithValue(name, value ?? DBNull.Value);
-		}
+		using var cmd = Command(c, sql, values);
 		using var reader = cmd.ExecuteReader();
 		do
 		{
