@@ -210,19 +210,20 @@ class Session(NetworkStream net, string folder)
 		return System.IO.File.Exists(path) ? path : throw new ServerError(911, $"Database '{name}' does not exist. Make sure that the name is entered correctly.");
 	}
 
-	public static void Create(string folder, string name)
+	static SqliteConnection Open(string path)
 	{
-		using var c = new SqliteConnection(new SqliteConnectionStringBuilder { DataSource = Path.Combine(folder, name + ".db"), Pooling = false }.ToString());
+		var c = new SqliteConnection(new SqliteConnectionStringBuilder { DataSource = path, Pooling = false }.ToString());
 		c.Open();
+		return c;
 	}
+
+	public static void Create(string folder, string name) => Open(Path.Combine(folder, name + ".db")).Dispose();
 
 	SqliteConnection Db(string name)
 	{
 		if (!open.TryGetValue(name, out var c))
 		{
-			c = new SqliteConnection(new SqliteConnectionStringBuilder { DataSource = File(name), Pooling = false }.ToString());
-			c.Open();
-			open[name] = c;
+			open[name] = c = Open(File(name));
 		}
 		if (descriptor != null && !inTransaction.Contains(c))
 		{
