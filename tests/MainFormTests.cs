@@ -138,6 +138,16 @@ namespace ValroLix.QPDatabaseSqlRunner.Tests
 			Assert.Single(to.Items);
 			to.SelectedIndex = 0;
 			Assert.Equal("2.0:gamma", Tree());
+
+			// A two-digit version, one text for two versions and two texts (one quoted) for one version.
+			server.Database("delta", "2.0", 10);
+			server.Database("epsilon", "2.0 'final'", 2);
+			Connect(server.Address);
+			Assert.Equal("1.0:alpha,beta 2.0:delta 2.0 'final':epsilon,gamma", Tree());
+			from.SelectedIndex = 1;
+			Assert.Equal(2, to.Items.Count);
+			to.SelectedIndex = 0;
+			Assert.Equal("2.0 'final':epsilon,gamma", Tree());
 		}
 
 		[Fact]

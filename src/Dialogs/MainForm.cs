@@ -284,8 +284,8 @@ namespace ValroLix.QPDatabaseSqlRunner.Dialogs
 				if (endValues != null)
 				{
 					object saveValue = comboFilterEnd.ComboBox.SelectedValue;
-					// Restricts the end list to versions at or above the start, compared as
-					// strings, which keeps the range from being reversed.
+					// Restricts the end list to versions at or above the start, compared in
+					// pv's own type, which keeps the range from being reversed.
 					endValues.RowFilter = String.Format("pv >= '{0}'", comboFilterStart.ComboBox.SelectedValue);
 					
 					if (saveValue != null)
@@ -330,10 +330,9 @@ namespace ValroLix.QPDatabaseSqlRunner.Dialogs
 				foreach (DataRow row in dbWithVersions.Rows)
 				{
 					string pv = row[PVersionColumnName].ToString();
-					// pv is compared as an ordinal-like culture string, not as a number; for
-					// example "10" sorts before "9".
-					if ((comboFilterStart.ComboBox.SelectedValue == null || (0 >= String.Compare(comboFilterStart.ComboBox.SelectedValue.ToString(), pv)))
-						&& (comboFilterEnd.ComboBox.SelectedValue == null || (0 <= String.Compare(comboFilterEnd.ComboBox.SelectedValue.ToString(), pv))))
+					// pv is compared as the column's own type, so numbers compare as numbers.
+					if ((comboFilterStart.ComboBox.SelectedValue == null || (0 >= Comparer.Default.Compare(comboFilterStart.ComboBox.SelectedValue, row[PVersionColumnName])))
+						&& (comboFilterEnd.ComboBox.SelectedValue == null || (0 <= Comparer.Default.Compare(comboFilterEnd.ComboBox.SelectedValue, row[PVersionColumnName]))))
 					{
 						// Groups databases under one node per pv; the node Name holds pv so that
 						// duplicates can be found.
@@ -349,8 +348,8 @@ namespace ValroLix.QPDatabaseSqlRunner.Dialogs
 				var rowView = new DataView(dbWithVersions);
 				foreach (TreeNode node in databases.Nodes)
 				{
-					// Databases are matched to nodes by the v text, not by pv.
-					rowView.RowFilter = String.Format(@"{0} = '{1}'", VersionColumnName, node.Text);
+					// Databases are matched to nodes by pv, which the node Name holds.
+					rowView.RowFilter = String.Format(@"{0} = '{1}'", PVersionColumnName, node.Name);
 					foreach (DataRowView row in rowView)
 					{
 						node.Nodes.Add(row[DBColumnName].ToString());
