@@ -182,7 +182,7 @@ namespace ValroLix.QPDatabaseSqlRunner.Dialogs
                     conn.Open();
 
 					tabLog.SelectedTab = tabPageLog;
-					txtLog.Text = "Executing query...\r\n";
+					txtLog.Text = "Executing query..." + CR;
 
 					foreach (TreeNode child in checkedNodes)
 					{
@@ -212,11 +212,11 @@ namespace ValroLix.QPDatabaseSqlRunner.Dialogs
                         Application.DoEvents();
                     }
 
-					txtLog.Text += "\r\nQuery executed.";
+					txtLog.Text += CR + "Query executed.";
 				}
 				catch (Exception ex)
 				{
-					txtErrors.Text += "Error: " + ex.Message + "\r\n";
+					txtErrors.Text += "Error: " + ex.Message + CR;
 					// Any non-SQL error ends the whole run, and databases after the failing one
 					// are not reached.
 					txtErrors.Text += "Reload tree and try again." + CR;
